@@ -1,0 +1,38 @@
+using Melmedex.Study.Core.CfgMgmt.Contracts;
+using Melmedex.Study.Core.CfgMgmt.Logic;
+using Melmedex.Study.Core.ReferenceManager.Logic;
+using Melmedex.Study.Meshing.DortaVel.Contracts;
+using System;
+
+namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementation
+{
+    public class MeshingStateEngineLoaderWrapper : IMeshingStateEngineLoader
+    {
+        public void LoadFromFile(string filePath, IMeshingStateEngine meshingStateEngine, IModelManagement modelManagement, IConfiguration configuration)
+        {
+            try
+            {
+                // A direct cast throws on a wrong type instead of yielding null, so the null check
+                // below only catches a null argument. Both cases end in the empty catch.
+                var MeshingcmModelManagement = (ConfigurationManagement)modelManagement;
+                if (MeshingcmModelManagement == null)
+                {
+                    throw new ApplicationException("This instance of the Meshing State Engine targets the Configuration Manager during database resume");
+                }
+                var referenceManager = modelManagement.ReferenceManager as ReferenceManagerWrapper;
+                if (referenceManager == null)
+                {
+                    throw new ApplicationException("Reference Manager is not valid while resuming the Meshing State Engine");
+                }
+                // Every exception in this block, including the ones thrown above, is swallowed, so
+                // a failed resume leaves the engine in whatever state it had and reports nothing
+                // to the caller.
+                meshingStateEngine.LoadFromFileForConfigurationManager(filePath, referenceManager, MeshingcmModelManagement.ConfigMgr);
+            }
+            catch
+            {
+
+            }
+        }
+    }
+}
