@@ -54,6 +54,15 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic
             };
         }
 
+        /// <summary>Convert a meshing process state into the raw meshing process state.</summary>
+        /// <param name="state">The meshing process state.</param>
+        /// <returns>The raw meshing process state.</returns>
+        public static Interop.DortaVel.MeshingProcessState Convert(Contracts.Enums.MeshingProcessState state)
+        {
+            // Both enums share their numeric values, so the state is cast by number.
+            return (Interop.DortaVel.MeshingProcessState)state;
+        }
+
         /// <summary>Given a Meshing Message object, create the wrapper object</summary>
         /// <param name="meshingMessageInfo">The Meshing Message object</param>
         /// <returns>The meshing message wrapper object</returns>

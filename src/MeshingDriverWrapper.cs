@@ -182,7 +182,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic
                 return false;
             }
 
-            return _driver.Refresh(updateState);
+            return _driver.Refresh((Interop.DortaVel.UpdateState)updateState);
         }
         #endregion
 

@@ -202,7 +202,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
         {
             // Only Undefined and Meshed map to a specific generated state; NeedsMeshed and every
             // other state map to WrappedGeneratedDataState_Undefined.
-            return MapMeshingStateToGeneratedDataState(GetStateEngineConfigurationState(context));
+            return MapMeshingStateToGeneratedDataState((_MeshingProcessState)GetStateEngineConfigurationState(context));
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
         /// <returns>Generated data state</returns>
         public WrappedGeneratedDataState GetGeneratedDataState(MeshingContext context, ICollection<uint> referencesToCheck)
         {
-            return MapMeshingStateToGeneratedDataState(GetStateEngineConfigurationState(context, referencesToCheck));
+            return MapMeshingStateToGeneratedDataState((_MeshingProcessState)GetStateEngineConfigurationState(context, referencesToCheck));
         }
 
         /// <summary>
@@ -614,8 +614,8 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
         }
 
         /// <summary>
-        /// Takes the interop enum; MeshingProcessState values passed in are converted implicitly by
-        /// the callers.
+        /// Takes the interop enum; MeshingProcessState values passed in are cast by number by the
+        /// callers.
         /// </summary>
         private static WrappedGeneratedDataState MapMeshingStateToGeneratedDataState(_MeshingProcessState state)
         {
