@@ -1,5 +1,6 @@
 using Melmedex.Common.Interop.AnsCoreObjects;
 using Melmedex.Study.Core.AnsCoreObjects.Logic;
+using Melmedex.Study.Core.FeatureNames;
 using Melmedex.Study.Core.MeshingData.Contracts;
 using Melmedex.Study.Core.MeshingData.Logic;
 using Melmedex.Study.Core.ReferenceManager.Contracts;
@@ -62,6 +63,22 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic
             // Resolving the raw progress interface creates a new engine MeshingProgress on each
             // resolve under default Unity registration.
             container.RegisterType<Interop.DortaVel.IMeshingProgress, Interop.DortaVel.MeshingProgress>();
+            // The state engine, its initializer and loader, and the driver initializer target the
+            // model manager when its feature is on, else the configuration manager.
+            if (ModelManagerFeatureHelper.IsModelManagerEnabled())
+            {
+                container.RegisterType<IMeshingStateEngineInitializer, Model_Manager_Implementation.MeshingStateEngineInitializer>();
+                container.RegisterType<IMeshingStateEngineLoader, Model_Manager_Implementation.MeshingStateEngineLoader>();
+                container.RegisterType<IMeshingDriverInitializer, Model_Manager_Implementation.MeshingDriverInitializer>();
+                container.RegisterType<IAimMeshingStateEngine, Model_Manager_Implementation.AimMeshingStateEngine>();
+            }
+            else
+            {
+                container.RegisterType<IMeshingStateEngineInitializer, Configuration_Manager_Implementation.MeshingStateEngineInitializerWrapper>();
+                container.RegisterType<IMeshingStateEngineLoader, Configuration_Manager_Implementation.MeshingStateEngineLoaderWrapper>();
+                container.RegisterType<IMeshingDriverInitializer, Configuration_Manager_Implementation.MeshingDriverInitializerWrapper>();
+                container.RegisterType<IAimMeshingStateEngine, Configuration_Manager_Implementation.AimMeshingStateEngineWrapper>();
+            }
         }
 
         /// <summary>Gets or sets the initialization mode impacting behaviour 

@@ -178,7 +178,8 @@ namespace Melmedex.Common.Interop.DortaVel
 
         /// <summary>
         /// Runs an operation on the topology. An interrupted run only marks the topology failed;
-        /// otherwise the progress and the meshing state tell the operation's end.
+        /// otherwise the progress tells the operation's end, and the meshing state gets the
+        /// topology meshed and one message that names the operation.
         /// </summary>
         /// <returns>True when the run completed.</returns>
         protected bool Run(string operation)
@@ -192,6 +193,8 @@ namespace Melmedex.Common.Interop.DortaVel
             MeshingProgress?.SetMeshingProgressInfo(operation, 100);
             if (state != null)
             {
+                // The state keeps the messages of the last run only.
+                state.ClearMessageInfo();
                 state.SetMeshed(Topology._RefId);
                 state.SetConfigurationState(MeshingProcessState.Meshed);
                 state.AddMessageInfo(new MeshingMessageInfo
