@@ -109,9 +109,9 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic
         /// <returns>Collection of reference ids.</returns>
         public ICollection<ulong> GetMeshControlReferenceIdsForETRMMapping(uint index)
         {
-            // The engine is passed the caller's index plus one. The index is cast to int first, so
-            // an index above int.MaxValue wraps negative.
-            int zeroBasedIndex = (int)index + 1;
+            // The caller's index is one-based, so the engine is passed the index minus one. The
+            // index is cast to int first, so an index above int.MaxValue wraps negative.
+            int zeroBasedIndex = (int)index - 1;
             // The engine fills the out collection. Its order is the mapping order the caller
             // relies on, and it is preserved below.
             _assemblyMeshingDriver.GetMeshControlRefIdsForETRMMapping(zeroBasedIndex, out IAnsUINTColl nodesMappingRefIds);

@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using Melmedex.Study.Meshing.DortaVel.Contracts;
+using Melmedex.Study.Meshing.DortaVel.Contracts.Structs;
 using Melmedex.Study.Meshing.DortaVel.Logic;
 using Xunit;
 
@@ -87,6 +92,102 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
             Assert.Equal(140, driver.InflationControls.MaximumAngle);
             Assert.Equal(5u, driver.InflationControls.SingleSteps);
             Assert.Equal(7u, driver.InflationControls.SmoothingIterations);
+            driver.InflationControls.AspectRatio = 12;
+            Assert.Equal(12, driver.InflationSettings.AspectRatio);
+        }
+
+        [Fact]
+        public void VolumeMeshOptionsReachTheDriverThroughEitherPath()
+        {
+            AssemblyMeshingDriverWrapper driver = new AssemblyMeshingDriverWrapper();
+            driver.WrapInputModelOperation = 2;
+            driver.VolumeMeshInputModelOperation = 3;
+            driver.VolumeMeshInputSizeFieldFileName = "in.sf";
+            driver.VolumeMeshFillType = 4;
+            driver.VolumeMeshTransitionOption = 5;
+
+            IVolumeMeshControl volumeMeshControl = driver.VolumeMeshControl;
+            Assert.Equal(2, driver.WrapInputModelOperation);
+            Assert.Equal(3, volumeMeshControl.VolumeMeshInputModelOperation);
+            Assert.Equal("in.sf", volumeMeshControl.VolumeMeshInputSizeFieldFileName);
+            Assert.Equal(4, volumeMeshControl.VolumeMeshFillType);
+            Assert.Equal(5, volumeMeshControl.VolumeMeshTransitionOption);
+
+            volumeMeshControl.VolumeMeshInputModelOperation = 6;
+            volumeMeshControl.VolumeMeshInputSizeFieldFileName = "other.sf";
+            volumeMeshControl.VolumeMeshFillType = 7;
+            volumeMeshControl.VolumeMeshTransitionOption = 8;
+            volumeMeshControl.VolumeMeshOutputFileName = "out.msh";
+            Assert.Equal(6, driver.VolumeMeshInputModelOperation);
+            Assert.Equal("other.sf", driver.VolumeMeshInputSizeFieldFileName);
+            Assert.Equal(7, driver.VolumeMeshFillType);
+            Assert.Equal(8, driver.VolumeMeshTransitionOption);
+            Assert.Equal("out.msh", driver.VolumeMeshOutputFileName);
+        }
+
+        [Fact]
+        public void RunNamesTheOutputsAndMarksTheReferenceMeshed()
+        {
+            AssemblyMeshingDriverWrapper driver = new AssemblyMeshingDriverWrapper();
+            IMeshingState state = NewMeshingState();
+            driver.MeshingState = state;
+            driver.MeshingProgress = new MeshingProgressWrapper();
+            driver.ProjectDirectory = Path.GetTempPath();
+            driver.ProjectName = "run";
+            driver.InitializeTopology(new MeshingDriverTopologyInput { PartId = 1, RefId = 11, ProtectedTopos = new List<uint> { 3 } });
+
+            driver.ExecuteWrappingOperation();
+            driver.ExecuteSurfaceToVolumeMesh();
+
+            Assert.Equal(Path.Combine(Path.GetTempPath(), "run.sf"), driver.WrapOutputSizeFieldFileName);
+            Assert.Equal(Path.Combine(Path.GetTempPath(), "run.msh"), driver.VolumeMeshOutputFileName);
+            Assert.Equal("ExecuteSurfaceToVolumeMesh", driver.MeshingProgress.GetMeshingProgressInformation(out int percentageDone));
+            Assert.Equal(100, percentageDone);
+            Assert.True(state.IsMeshed(11));
+            Assert.Equal(1u, ((MeshingStateWrapper)state).RawMeshingState.GetNumberofMessageInfo());
+        }
+
+        [Fact]
+        public void InterruptedRunGivesNoOutputAndFailsTheReference()
+        {
+            AssemblyMeshingDriverWrapper driver = new AssemblyMeshingDriverWrapper();
+            IMeshingState state = NewMeshingState();
+            driver.MeshingState = state;
+            driver.MeshingProgress = new MeshingProgressWrapper();
+            driver.ProjectDirectory = Path.GetTempPath();
+            driver.ProjectName = "run";
+            driver.InitializeTopology(new MeshingDriverTopologyInput { PartId = 1, RefId = 11 });
+
+            driver.MeshingProgress.SetMeshingInterrupt();
+            driver.ExecuteWrappingOperation();
+            driver.ExecuteSurfaceToVolumeMesh();
+
+            Assert.True(driver.MeshingProgress.IsMeshingInterrupted());
+            Assert.Null(driver.WrapOutputSizeFieldFileName);
+            Assert.Null(driver.VolumeMeshOutputFileName);
+            Assert.True(state.IsFailed(11));
+            Assert.False(state.IsMeshed(11));
+        }
+
+        [Fact]
+        public void MeshControlMappingTakesOneBasedIndices()
+        {
+            AssemblyMeshingDriverWrapper driver = new AssemblyMeshingDriverWrapper();
+            driver.SetConstructionGeometryRefIds(new List<uint> { 7, 5 }, new List<uint> { 70, 50 });
+            driver.SetConstructionGeometryRefIds(new List<uint> { 9 }, new List<uint> { 90 });
+            driver.GeneratedConfigId = 4;
+
+            Assert.Equal(new ulong[] { 7, 5 }, driver.GetMeshControlReferenceIdsForETRMMapping(1));
+            Assert.Equal(new ulong[] { 9 }, driver.GetMeshControlReferenceIdsForETRMMapping(2));
+            Assert.Throws<COMException>(() => driver.GetMeshControlReferenceIdsForETRMMapping(3));
+            Assert.Throws<COMException>(() => driver.GetMeshControlReferenceIdsForETRMMapping(0));
+            Assert.Equal(4u, driver.GeneratedConfigId);
+        }
+
+        /// <summary>A new meshing state, wrapped as the driver hands it on.</summary>
+        internal static IMeshingState NewMeshingState()
+        {
+            return DortaVelWrapperFactory.Convert(new Melmedex.Common.Interop.DortaVel.MeshingState());
         }
     }
 }
