@@ -276,11 +276,9 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
              */
             if (_entityRemovedFlags.ContainsKey(context))
             {
-                // Only the removed flag is cleared. The dirtied dictionary itself is never written
-                // here, so setFlag has no effect on it.
                 _entityRemovedFlags[context] = false;
             }
-
+            _entityDirtiedFlags[context] = setFlag;
         }
 
         /// <summary>

@@ -200,8 +200,8 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
         /// <returns>Generated data state</returns>
         public WrappedGeneratedDataState GetGeneratedDataState(MeshingContext context)
         {
-            // Only Undefined and Meshed map to a specific generated state; NeedsMeshed and every
-            // other state map to WrappedGeneratedDataState_Undefined.
+            // Undefined and NeedsMeshed map to NeedsGenerated and Meshed to UpToDate; every other
+            // state maps to WrappedGeneratedDataState_Undefined.
             return MapMeshingStateToGeneratedDataState((_MeshingProcessState)GetStateEngineConfigurationState(context));
         }
 
@@ -622,6 +622,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
             switch (state)
             {
                 case _MeshingProcessState.MeshingProcessState_Undefined:
+                case _MeshingProcessState.MeshingProcessState_NEED_MESHED:
                     return WrappedGeneratedDataState.WrappedGeneratedDataState_NeedsGenerated;
                 case _MeshingProcessState.MeshingProcessState_Meshed:
                     return WrappedGeneratedDataState.WrappedGeneratedDataState_UpToDate;
