@@ -146,13 +146,25 @@ namespace Melmedex.Common.Interop.DortaVel
             set { _referenceManager = value; _refreshNeeded = true; }
         }
 
+        /// <summary>The configuration manager and configuration that the driver is bound to.</summary>
+        public IWBConfigurationMgr WBConfigurationMgr { get; private set; }
+        public uint ConfigurationId { get; private set; }
+
+        /// <summary>The part manager and locked component that the driver is bound to.</summary>
+        public IPmPartMgr PmPartMgr { get; private set; }
+        public uint ComponentId { get; private set; }
+
         public void SetWBConfigManager(IWBConfigurationMgr configurationManager, uint configurationId)
         {
+            WBConfigurationMgr = configurationManager;
+            ConfigurationId = configurationId;
             _refreshNeeded = true;
         }
 
         public void SetPmPartManager(IPmPartMgr partManager, uint componentId)
         {
+            PmPartMgr = partManager;
+            ComponentId = componentId;
             _refreshNeeded = true;
         }
 

@@ -128,13 +128,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
         [Fact]
         public void RunNamesTheOutputsAndMarksTheReferenceMeshed()
         {
-            AssemblyMeshingDriverWrapper driver = new AssemblyMeshingDriverWrapper();
-            IMeshingState state = NewMeshingState();
-            driver.MeshingState = state;
-            driver.MeshingProgress = new MeshingProgressWrapper();
-            driver.ProjectDirectory = Path.GetTempPath();
-            driver.ProjectName = "run";
-            driver.InitializeTopology(new MeshingDriverTopologyInput { PartId = 1, RefId = 11, ProtectedTopos = new List<uint> { 3 } });
+            AssemblyMeshingDriverWrapper driver = NewDriverForRun(out IMeshingState state);
 
             driver.ExecuteWrappingOperation();
             driver.ExecuteSurfaceToVolumeMesh();
@@ -150,13 +144,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
         [Fact]
         public void InterruptedRunGivesNoOutputAndFailsTheReference()
         {
-            AssemblyMeshingDriverWrapper driver = new AssemblyMeshingDriverWrapper();
-            IMeshingState state = NewMeshingState();
-            driver.MeshingState = state;
-            driver.MeshingProgress = new MeshingProgressWrapper();
-            driver.ProjectDirectory = Path.GetTempPath();
-            driver.ProjectName = "run";
-            driver.InitializeTopology(new MeshingDriverTopologyInput { PartId = 1, RefId = 11 });
+            AssemblyMeshingDriverWrapper driver = NewDriverForRun(out IMeshingState state);
 
             driver.MeshingProgress.SetMeshingInterrupt();
             driver.ExecuteWrappingOperation();
@@ -182,6 +170,19 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
             Assert.Throws<COMException>(() => driver.GetMeshControlReferenceIdsForETRMMapping(3));
             Assert.Throws<COMException>(() => driver.GetMeshControlReferenceIdsForETRMMapping(0));
             Assert.Equal(4u, driver.GeneratedConfigId);
+        }
+
+        /// <summary>A driver with a meshing state, a progress, a project and topology reference 11 of part 1.</summary>
+        private static AssemblyMeshingDriverWrapper NewDriverForRun(out IMeshingState state)
+        {
+            AssemblyMeshingDriverWrapper driver = new AssemblyMeshingDriverWrapper();
+            state = NewMeshingState();
+            driver.MeshingState = state;
+            driver.MeshingProgress = new MeshingProgressWrapper();
+            driver.ProjectDirectory = Path.GetTempPath();
+            driver.ProjectName = "run";
+            driver.InitializeTopology(new MeshingDriverTopologyInput { PartId = 1, RefId = 11, ProtectedTopos = new List<uint> { 3 } });
+            return driver;
         }
 
         /// <summary>A new meshing state, wrapped as the driver hands it on.</summary>

@@ -2,6 +2,7 @@ using System;
 using Melmedex.Common.Interop.AnsStdObjects;
 using Melmedex.Study.Core.CfgMgmt.Logic;
 using Melmedex.Study.Core.MeshingData.Logic;
+using Melmedex.Study.Core.PartManagement.Logic;
 using Melmedex.Study.Core.ReferenceManager.Logic;
 using Melmedex.Study.Meshing.DortaVel.Contracts;
 using Melmedex.Study.Meshing.DortaVel.Contracts.Enums;
@@ -11,6 +12,7 @@ using Melmedex.Study.Meshing.DortaVel.Logic;
 using Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementation;
 using Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation;
 using Xunit;
+using RawMeshingDriver = Melmedex.Common.Interop.DortaVel.MeshingDriver;
 using RawReferenceManager = Melmedex.Common.Interop.AnsCoreObjects.ReferenceManager;
 
 namespace Melmedex.Study.Meshing.DortaVel.Tests
@@ -100,6 +102,8 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
             new MeshingDriverInitializerWrapper().Initialize(driver, configuration);
 
             Assert.Same(((ReferenceManagerWrapper)configuration.ReferenceManager).ReferenceManager, driver.RawDriver.ReferenceManager);
+            Assert.Same(configuration.WbConfigurationManager, ((RawMeshingDriver)driver.RawDriver).WBConfigurationMgr);
+            Assert.Equal(1u, ((RawMeshingDriver)driver.RawDriver).ConfigurationId);
             Assert.Equal(InitializationMode.Full, driver.InitializationMode);
             Assert.True(driver.IsInitialized);
             Assert.True(driver.Refresh(UpdateState.Update));
@@ -114,6 +118,8 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
 
             new MeshingDriverInitializer().Initialize(driver, configuration);
 
+            Assert.Same(((PartManager)configuration.PartManager).PmPartMgr, ((RawMeshingDriver)driver.RawDriver).PmPartMgr);
+            Assert.Equal(100u, ((RawMeshingDriver)driver.RawDriver).ComponentId);
             Assert.Equal(InitializationMode.Full, driver.InitializationMode);
             Assert.True(driver.IsInitialized);
             Assert.True(driver.Refresh(UpdateState.Update));
