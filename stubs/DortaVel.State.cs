@@ -1,9 +1,7 @@
 // Stand-in for the native mesher's state objects (interop namespace Melmedex.Common.Interop.DortaVel):
 // meshing progress, meshing state, the meshing state engine (a small working replacement that
 // keeps, moves, saves and loads states), the meshing attributes, and the interop structs and enums.
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -465,7 +463,7 @@ namespace Melmedex.Common.Interop.DortaVel
                 if (words[0] == "state")
                 {
                     state = new MeshingState();
-                    state.SetConfigurationState((MeshingProcessState)int.Parse(words[3], CultureInfo.InvariantCulture));
+                    state.SetConfigurationState((MeshingProcessState)int.Parse(words[3]));
                     states.Add(new _MeshingContext { _ConfigId = uint.Parse(words[1]), _MeshId = uint.Parse(words[2]) }, state);
                 }
                 else if (words[0] == "ref")
