@@ -201,6 +201,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
             Assert.Null(engine.GetMeshingState(_context));
             Assert.False(engine.IsEntityDirtiedOrRemovedFlagSet(_context));
             Assert.Equal(undefinedState, engine.GetStateEngineConfigurationState(_context));
+            Assert.Equal(WrappedGeneratedDataState.Unknown, engine.GetGeneratedDataState(_context));
         }
 
         [Theory]
@@ -277,12 +278,16 @@ namespace Melmedex.Study.Meshing.DortaVel.Tests
         }
 
         [Fact]
-        public void ConfigurationManagerLoadFailureLeavesTheStates()
+        public void ConfigurationManagerLoadFailureIsReportedAndLeavesTheStates()
         {
             IAimMeshingStateEngine engine = StartEngine(false);
             engine.UpdateConfigurationState(_context, MeshingProcessState.Meshed);
+            ConfigurationManagement modelManagement = Program.CreateModelManagement(_configuration);
+            string file = Path.Combine(Path.GetTempPath(), "no-such-state-file");
 
-            engine.LoadFromFile(Path.Combine(Path.GetTempPath(), "no-such-state-file"), Program.CreateModelManagement(_configuration), _configuration);
+            Assert.Throws<FileNotFoundException>(() => engine.LoadFromFile(file, modelManagement, _configuration));
+            modelManagement.ReferenceManager = null;
+            Assert.Throws<ApplicationException>(() => engine.LoadFromFile(file, modelManagement, _configuration));
 
             Assert.Equal(MeshingProcessState.Meshed, engine.GetStateEngineConfigurationState(_context));
         }

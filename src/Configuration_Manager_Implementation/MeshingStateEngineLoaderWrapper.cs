@@ -13,7 +13,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
             try
             {
                 // A direct cast throws on a wrong type instead of yielding null, so the null check
-                // below only catches a null argument. Both cases end in the empty catch.
+                // below only catches a null argument.
                 var MeshingcmModelManagement = (ConfigurationManagement)modelManagement;
                 if (MeshingcmModelManagement == null)
                 {
@@ -24,14 +24,13 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
                 {
                     throw new ApplicationException("Reference Manager is not valid while resuming the Meshing State Engine");
                 }
-                // Every exception in this block, including the ones thrown above, is swallowed, so
-                // a failed resume leaves the engine in whatever state it had and reports nothing
-                // to the caller.
+                // Every exception in this block, including the ones thrown above, reaches the
+                // caller; a failed resume leaves the engine in whatever state it had.
                 meshingStateEngine.LoadFromFileForConfigurationManager(filePath, referenceManager, MeshingcmModelManagement.ConfigMgr);
             }
             catch
             {
-
+                throw;
             }
         }
     }

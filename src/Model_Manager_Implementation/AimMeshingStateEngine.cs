@@ -200,8 +200,8 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
         /// <returns>Generated data state</returns>
         public WrappedGeneratedDataState GetGeneratedDataState(MeshingContext context)
         {
-            // Undefined and NeedsMeshed map to NeedsGenerated and Meshed to UpToDate; every other
-            // state maps to WrappedGeneratedDataState_Undefined.
+            // NeedsMeshed maps to NeedsGenerated and Meshed to UpToDate; every other state,
+            // Undefined among them, maps to WrappedGeneratedDataState_Undefined.
             return MapMeshingStateToGeneratedDataState((_MeshingProcessState)GetStateEngineConfigurationState(context));
         }
 
@@ -621,7 +621,6 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
         {
             switch (state)
             {
-                case _MeshingProcessState.MeshingProcessState_Undefined:
                 case _MeshingProcessState.MeshingProcessState_NEED_MESHED:
                     return WrappedGeneratedDataState.WrappedGeneratedDataState_NeedsGenerated;
                 case _MeshingProcessState.MeshingProcessState_Meshed:
