@@ -413,8 +413,8 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
             {
                 return;
             }
-            var meshState2 = GetMeshingState(context);
-            if (meshState2 == null)
+            var meshingState = GetMeshingState(context);
+            if (meshingState == null)
             {
                 // Unlike the other methods, a defined state that cannot be fetched is treated as
                 // an error here rather than ignored.
@@ -428,19 +428,19 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
                 switch (meshState)
                 {
                     case MeshingState.Meshed:
-                        meshState2.SetMeshed(id);
+                        meshingState.SetMeshed(id);
                         break;
                     case MeshingState.NeedsMeshed:
-                        meshState2.SetNeedsMeshed(id);
+                        meshingState.SetNeedsMeshed(id);
                         break;
                     case MeshingState.Suppressed:
-                        meshState2.SetSuppressed(id);
+                        meshingState.SetSuppressed(id);
                         break;
                     case MeshingState.UnSuppressed:
-                        meshState2.SetUnSuppressed(id);
+                        meshingState.SetUnSuppressed(id);
                         break;
                     case MeshingState.NeedsConnected:
-                        meshState2.SetNeedsConnected(id);
+                        meshingState.SetNeedsConnected(id);
                         break;
                 }
             }
@@ -655,11 +655,11 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
 
             if (configurationManager != null)
             {
-                var owner = configurationManager as WBConfigMgr.IWBConfigurationMgr;
-                if (owner != null)
+                var wbConfigurationManager = configurationManager as WBConfigMgr.IWBConfigurationMgr;
+                if (wbConfigurationManager != null)
                 {
-                    IsConfigurationManagerInitialized = owner.ActiveConfiguration > 0
-                                                         && owner.Configurations.Count > 0;
+                    IsConfigurationManagerInitialized = wbConfigurationManager.ActiveConfiguration > 0
+                                                         && wbConfigurationManager.Configurations.Count > 0;
                 }
             }
         }
@@ -711,7 +711,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
             }
             // A dirty component at any level returns at once. A dirty subtree only sets the flag,
             // so the loop keeps scanning later siblings before returning true.
-            var subCompoentIsDirty = false;
+            var subComponentIsDirty = false;
             foreach (var component in components)
             {
                 if (component.IsDirty)
@@ -720,10 +720,10 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
                 }
                 if (AreAnyConfigurationComponentsDirty(component.ConfigurationComponents))
                 {
-                    subCompoentIsDirty = true;
+                    subComponentIsDirty = true;
                 }
             }
-            return subCompoentIsDirty;
+            return subComponentIsDirty;
         }
 
         /// <summary>
@@ -735,9 +735,9 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
         {
             // The keys are copied with ToList because the loop writes back to the same dictionary,
             // which would break a live enumeration of its keys.
-            var MeshingContexts = _entityRemovedFlags.Keys.Where(key => key.ConfigurationId == configuration.Id).ToList();
+            var meshingContexts = _entityRemovedFlags.Keys.Where(key => key.ConfigurationId == configuration.Id).ToList();
 
-            foreach (var context in MeshingContexts)
+            foreach (var context in meshingContexts)
             {
                 _entityRemovedFlags[context] = setFlag;
             }

@@ -14,8 +14,8 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
             {
                 // A direct cast throws on a wrong type instead of yielding null, so the null check
                 // below only catches a null argument.
-                var MeshingcmModelManagement = (ConfigurationManagement)modelManagement;
-                if (MeshingcmModelManagement == null)
+                var configurationManagement = (ConfigurationManagement)modelManagement;
+                if (configurationManagement == null)
                 {
                     throw new ApplicationException("This instance of the Meshing State Engine targets the Configuration Manager during database resume");
                 }
@@ -26,7 +26,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
                 }
                 // Every exception in this block, including the ones thrown above, reaches the
                 // caller; a failed resume leaves the engine in whatever state it had.
-                meshingStateEngine.LoadFromFileForConfigurationManager(filePath, referenceManager, MeshingcmModelManagement.ConfigMgr);
+                meshingStateEngine.LoadFromFileForConfigurationManager(filePath, referenceManager, configurationManagement.ConfigMgr);
             }
             catch
             {
