@@ -76,8 +76,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic
         {
             // The collection is converted into the interop form the native check expects before
             // the call.
-            var ap = GarveVanWrapperFactory.CreateInstance(referencesToCheck);
-            return RawMeshingState.isEntityListMeshed(ap);
+            return RawMeshingState.isEntityListMeshed(GarveVanWrapperFactory.CreateInstance(referencesToCheck));
         }
         public bool IsFailed(ulong referenceId)
         {

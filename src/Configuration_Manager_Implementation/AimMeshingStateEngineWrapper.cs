@@ -459,11 +459,10 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
             {
                 return;
             }
-            var configurationID = configuration.Id;
             // A true result from Refresh is taken as a sign that something changed, so every
             // context of the configuration is marked removed. The dirty-component check then runs
             // regardless of that result.
-            if (_iMeshingStateEngine.Refresh(configurationID))
+            if (_iMeshingStateEngine.Refresh(configuration.Id))
             {
                 InsertEntityRemovedFlag(configuration, true);
             }
@@ -495,8 +494,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
         {
             // Unlike SetConfigurationToNeedsMeshed, the configuration argument is not used here;
             // the references alone select what is marked.
-            var anCollection = AnsCoreObjectsWrapperFactory.CreateInstance(referenceIds);
-            _iMeshingStateEngine.SetReferenceListToNeedsMeshed(anCollection);
+            _iMeshingStateEngine.SetReferenceListToNeedsMeshed(AnsCoreObjectsWrapperFactory.CreateInstance(referenceIds));
         }
         /// <summary>
         /// Set the specified reference to needs mehsed.
@@ -505,9 +503,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
         /// <param name="configuration">The configuration of the reference</param>
         public void SetReferenceToNeedsMeshed(uint partReferenceId, IConfiguration configuration)
         {
-            // The reference to be changed
-            ulong referenceId = partReferenceId;
-            _iMeshingStateEngine.SetReferenceToNeedsMeshed(referenceId);
+            _iMeshingStateEngine.SetReferenceToNeedsMeshed(partReferenceId);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melmedex.Common.Interop;
-using Melmedex.Common.Interop.AnsCoreObjects;
 using Melmedex.Study.Core;
 using Melmedex.Study.Core.AnsCoreObjects.Logic;
 using Melmedex.Study.Core.CfgMgmt.Contracts;
@@ -33,8 +32,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
         public void SetReferencesToNeedsMeshed(ICollection<uint> referenceIds, IConfiguration configuration)
         {
             // The ids are copied into a native collection; the configuration argument is not used.
-            IAnsUINTColl referenceIdColl = AnsCoreObjectsWrapperFactory.CreateInstance(referenceIds);
-            _iMeshingStateEngine.SetReferenceListToNeedsMeshed(referenceIdColl);
+            _iMeshingStateEngine.SetReferenceListToNeedsMeshed(AnsCoreObjectsWrapperFactory.CreateInstance(referenceIds));
         }
 
         public IEnumerable<MeshingMessageInformation> CollectFeedbackMessagesFromMesher(MeshingContext context)
@@ -154,8 +152,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
                 return false;
             }
 
-            bool isDefined = _iMeshingStateEngine.isMeshingStateDefined(DortaVelWrapperFactory.Convert(meshingContext));
-            return isDefined;
+            return _iMeshingStateEngine.isMeshingStateDefined(DortaVelWrapperFactory.Convert(meshingContext));
         }
 
         /// <summary>
@@ -195,8 +192,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Model_Manager_Implementation
             {
                 return null;
             }
-            Interop.IMeshingState iMeshingState = _iMeshingStateEngine.GetMeshingState(DortaVelWrapperFactory.Convert(context));
-            return DortaVelWrapperFactory.Convert(iMeshingState);
+            return DortaVelWrapperFactory.Convert(_iMeshingStateEngine.GetMeshingState(DortaVelWrapperFactory.Convert(context)));
         }
 
         public void Reset(IMeshingStateEngine meshingStateEngine = null)
