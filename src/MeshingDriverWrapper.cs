@@ -95,7 +95,7 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic
                 if (InitializationMode == InitializationMode.Full)
                 {
                     // The ReferenceManager getter always returns a new wrapper, so this never
-                    // gives false in the shown code.
+                    // gives false.
                     return ReferenceManager != null;
                 }
                 else if (InitializationMode == InitializationMode.Partial)

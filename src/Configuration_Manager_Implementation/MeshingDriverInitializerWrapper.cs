@@ -18,9 +18,9 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
             }
 
             var configurationWrapper = configuration as ConfigurationWrapper;
-            // The type test fails on null too, so a null configuration throws here rather than at
-            // the dereference below.
-            if (!(configuration is ConfigurationWrapper))
+            // A null configuration gives null too, so it throws here rather than at the
+            // dereference below.
+            if (configurationWrapper == null)
             {
                 throw new ApplicationException("This instance of the Meshing Driver targets the Configuration Manager during initialization");
             }

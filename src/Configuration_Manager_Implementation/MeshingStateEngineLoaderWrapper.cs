@@ -10,28 +10,20 @@ namespace Melmedex.Study.Meshing.DortaVel.Logic.Configuration_Manager_Implementa
     {
         public void LoadFromFile(string filePath, IMeshingStateEngine meshingStateEngine, IModelManagement modelManagement, IConfiguration configuration)
         {
-            try
+            // A direct cast throws on a wrong type instead of yielding null, so the null check
+            // below only catches a null argument.
+            var configurationManagement = (ConfigurationManagement)modelManagement;
+            if (configurationManagement == null)
             {
-                // A direct cast throws on a wrong type instead of yielding null, so the null check
-                // below only catches a null argument.
-                var configurationManagement = (ConfigurationManagement)modelManagement;
-                if (configurationManagement == null)
-                {
-                    throw new ApplicationException("This instance of the Meshing State Engine targets the Configuration Manager during database resume");
-                }
-                var referenceManager = modelManagement.ReferenceManager as ReferenceManagerWrapper;
-                if (referenceManager == null)
-                {
-                    throw new ApplicationException("Reference Manager is not valid while resuming the Meshing State Engine");
-                }
-                // Every exception in this block, including the ones thrown above, reaches the
-                // caller; a failed resume leaves the engine in whatever state it had.
-                meshingStateEngine.LoadFromFileForConfigurationManager(filePath, referenceManager, configurationManagement.ConfigMgr);
+                throw new ApplicationException("This instance of the Meshing State Engine targets the Configuration Manager during database resume");
             }
-            catch
+            var referenceManager = modelManagement.ReferenceManager as ReferenceManagerWrapper;
+            if (referenceManager == null)
             {
-                throw;
+                throw new ApplicationException("Reference Manager is not valid while resuming the Meshing State Engine");
             }
+            // A failed resume reaches the caller and leaves the engine in whatever state it had.
+            meshingStateEngine.LoadFromFileForConfigurationManager(filePath, referenceManager, configurationManagement.ConfigMgr);
         }
     }
 }
